@@ -293,7 +293,7 @@ public class MemoryController : MonoBehaviour {
 									UnityEngine.Debug.Log(c.name);
 									if(c.FindChild("Background").GetComponent<Image>().sprite.name == "$1"){
 										string[] arg = c.name.Split(',');
-										if(arg.Length > 1 && int.Parse(arg[1]) == EndIndex_-1){
+										if(arg.Length > 1 && int.Parse(arg[1]) == int.Parse(tmp_DictD.parametrs)){
 											GetIndexFun = int.Parse(arg[1]);
 											c.SetParent(GameObject.Find("TGame").transform);
 											Destroy(FunctAdder);
@@ -316,6 +316,7 @@ public class MemoryController : MonoBehaviour {
 										}
 									}
 								}
+							}
 
 								if(cellController.ListAccessories.Count == 2){
 									free_cell_amount++;
@@ -343,7 +344,6 @@ public class MemoryController : MonoBehaviour {
 								foreach(int GPE in GetPopElement){
 									ListDictionaryDesigns.Remove(GPE);
 								}
-							}
 						}
 					}
 				}
@@ -407,7 +407,7 @@ public class MemoryController : MonoBehaviour {
 		}
 		List<CellController.Accessories> curRange = GetCellControllerIndex(TargetCellIndex).PeekRange(curLVL-1);
 		for(int i = TargetReduseIndex[Size]; i < TargetReduseIndex[Size]+Size; i++){
-			CellController newCell = GetCellControllerIndex(TargetReduseIndex[Size]);
+			CellController newCell = GetCellControllerIndex(GetCellControllerIndex(TargetCellIndex).ListAccessories.Count == 2 ? TargetReduseIndex[Size] : i);
 			newCell.Initial();
 			if(GetCellControllerIndex(TargetCellIndex).ListAccessories.Count == 2){
 				newCell.transform.FindChild("main").GetComponent<Image>().color = Color.grey;

@@ -296,7 +296,7 @@ public class MemoryController : MonoBehaviour {
 										if(arg.Length > 1 && int.Parse(arg[1]) == int.Parse(tmp_DictD.parametrs)){
 											GetIndexFun = int.Parse(arg[1]);
 											c.SetParent(GameObject.Find("TGame").transform);
-											Destroy(FunctAdder);
+											Destroy(c.gameObject);
 											break;
 										}
 									}

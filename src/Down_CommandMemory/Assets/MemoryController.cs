@@ -285,7 +285,6 @@ public class MemoryController : MonoBehaviour {
 							Destroy(ChildOne);
 							i--;
 						}else{
-							Transform FunctAdder = null;
 							if(CurdesigType == TypeDesigns.Function){
 								int GetIndexFun = -1;
 								child_controller.transform.FindChild("main").GetComponent<Image>().color = Color.grey;

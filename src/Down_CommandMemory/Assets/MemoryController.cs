@@ -89,7 +89,7 @@ public class MemoryController : MonoBehaviour {
 		83,113,250
 		234,212,186
 		249,157,160";
-		string[] colores = cs.Split("\n"[0]);
+		string[] colores = cs.Split('\n');
 		foreach(string s in colores){
 			string[] price = s.Split(',');
 			float r_=float.Parse(price[0])/255;
@@ -280,7 +280,7 @@ public class MemoryController : MonoBehaviour {
 					CellController child_controller = child.GetComponent<CellController>();
 					if(child_controller.IsIndexOf(EndIndex_)){
 						if(child_controller.CurrentCellType == CellController.CellType.icon){
-							GameObject ChildOne = (child).gameObject as GameObject;
+							GameObject ChildOne = child.gameObject;
 							ChildOne.transform.SetParent(GameObject.Find("TGame").transform);
 							Destroy(ChildOne);
 							i--;
@@ -334,7 +334,7 @@ public class MemoryController : MonoBehaviour {
 								}
 								foreach(int iii in child_controller.PeekRangeIndexs(CurLvl)){
 									if(child_controller.transform.FindChild(iii.ToString())){
-										GameObject ChildOne = (child_controller.transform.FindChild(iii.ToString())).gameObject as GameObject;
+										GameObject ChildOne = child_controller.transform.FindChild(iii.ToString()).gameObject;
 										ChildOne.transform.SetParent(GameObject.Find("TGame").transform);
 										Destroy(ChildOne);
 									}
@@ -388,9 +388,9 @@ public class MemoryController : MonoBehaviour {
 	public void Reduse(int TargetCellIndex, int Size){
 		int childCount = GetEndIndexBody(TargetCellIndex);
 		int ForAddIndex = TargetReduseIndex[Size]-1;
-		Transform ForAccessories = GetCellControllerIndex(ForAddIndex).gameObject.transform;
+		Transform ForAccessories = GetCellControllerIndex(ForAddIndex).transform;
 		int TargetEI = GetCellControllerIndex(TargetCellIndex).GetIndexLastAccessories;
-		Transform cc = this.transform.GetChild(childCount).transform;
+		Transform cc = this.transform.GetChild(childCount);
 		int curLVL = ListDictionaryDesigns[TargetEI].NestingLevel;
 		Transform lastAccessories = cc.FindChild(TargetEI.ToString());
 		lastAccessories.SetParent(ForAccessories);
@@ -510,7 +510,7 @@ public class MemoryController : MonoBehaviour {
 				acc.SetParent(this.transform.GetChild(i_min));
 				acc.SetSiblingIndex(1);
 				targetCell.SetAccessoriesIndex(new CellController.Accessories(TargetEI, false));
-				acc.parent.transform.GetComponent<CellController>().Push(int.Parse(acc.name), true);
+				acc.parent.GetComponent<CellController>().Push(int.Parse(acc.name), true);
 				
 			}else{
 				c2 = GetCellControllerIndex(CountID);
@@ -543,7 +543,7 @@ public class MemoryController : MonoBehaviour {
 			List<int> Reverser = new List<int>();
 			if(tmp.transform.childCount>2){
 				foreach(Transform child in tmp.gameObject.transform){
-					if(child.name != "main" && child.name.ToString() != TargetEI.ToString() && find_delmtr==false){
+					if(child.name != "main" && child.name != TargetEI.ToString() && find_delmtr==false){
 						LightList.Add(child);
 						tmp.Remove(int.Parse(child.name));
 					}else if(find_delmtr==true){
@@ -600,7 +600,7 @@ public class MemoryController : MonoBehaviour {
 				acc.SetParent(this.transform.GetChild(i_min));
 				acc.SetSiblingIndex(1);
 				targetCell.SetAccessoriesIndex(new CellController.Accessories(TargetEI, false));
-				acc.parent.transform.GetComponent<CellController>().Push(int.Parse(acc.name), true);
+				acc.parent.GetComponent<CellController>().Push(int.Parse(acc.name), true);
 				
 			}
 		}
@@ -611,8 +611,7 @@ public class MemoryController : MonoBehaviour {
 
 	public bool IsStopDelimetr(string STR){
 		if(STR.Length == 0) return false;
-		bool ans = "'(".IndexOf(STR[STR.Length-1])==-1;
-		return ans;
+		return "'(".IndexOf(STR[STR.Length-1])==-1;
 	}
 
 	public string ToRealCondition(string com){
@@ -677,11 +676,9 @@ public class MemoryController : MonoBehaviour {
 		Stack<string> dive = new Stack<string>();
 		Transform tmp = null;
 		char delimetr = '\'';
-		Transform newTransform = this.transform;
-		Interface InterfaceScript = GameObject.Find("TGame").GetComponent<Interface>();
 
-		for(int i1 = 0; i1 < newTransform.childCount; i1++){
-			tmp = newTransform.GetChild(i1);
+		for(int i1 = 0; i1 < this.transform.childCount; i1++){
+			tmp = this.transform.GetChild(i1);
 			tmp2 = tmp.GetComponent<CellController>();
 			switch (tmp2.CurrentCellType){
 			case CellController.CellType.icon : 
@@ -736,7 +733,7 @@ public class MemoryController : MonoBehaviour {
 							res+=";";
 						string paramFun = dicsD.parametrs;
 						GetNumberFunction.Add(int.Parse(dicsD.parametrs), i1);
-						res+=paramFun.ToString()+"(";
+						res+=paramFun+"(";
 						funcCount++;
 						GetPost = GetRealSize(EndIndex__);
 						dive.Push(GetPost+",)");

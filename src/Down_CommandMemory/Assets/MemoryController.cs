@@ -106,7 +106,7 @@ public class MemoryController : MonoBehaviour {
 
 	public Color GetRandomColor(){
 		Color col = Colors[IndexCurColors];
-		if(IndexCurColors==26)
+		if(IndexCurColors==Colors.Count-1)
 			IndexCurColors = 0;
 		else
 			IndexCurColors++;

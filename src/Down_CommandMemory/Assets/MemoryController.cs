@@ -366,9 +366,9 @@ public class MemoryController : MonoBehaviour {
 		TargetReduseIndex = new Dictionary<int, int>();
 		int TargetcAmount = GetCellControllerIndex(TargetCellIndex).ListAccessories.Count;
 		int TargetEI = GetCellControllerIndex(TargetCellIndex).GetIndexLastAccessories;
-		int childCount = GetEndIndexBody(TargetCellIndex);
+		int endIndexBody = GetEndIndexBody(TargetCellIndex);
 		int count_for_reduse = 0;
-	for(int i = childCount; i>TargetCellIndex; i--){
+	for(int i = endIndexBody; i>TargetCellIndex; i--){
 		CellController cc = GetCellControllerIndex(i);
 		if(cc.CurrentCellType != CellController.CellType.icon){
 			count_for_reduse++;
@@ -386,11 +386,11 @@ public class MemoryController : MonoBehaviour {
 	}
 
 	public void Reduse(int TargetCellIndex, int Size){
-		int childCount = GetEndIndexBody(TargetCellIndex);
+		int endIndexBody = GetEndIndexBody(TargetCellIndex);
 		int ForAddIndex = TargetReduseIndex[Size]-1;
 		Transform ForAccessories = GetCellControllerIndex(ForAddIndex).transform;
 		int TargetEI = GetCellControllerIndex(TargetCellIndex).GetIndexLastAccessories;
-		Transform cc = this.transform.GetChild(childCount);
+		Transform cc = this.transform.GetChild(endIndexBody);
 		int curLVL = ListDictionaryDesigns[TargetEI].NestingLevel;
 		Transform lastAccessories = cc.FindChild(TargetEI.ToString());
 		lastAccessories.SetParent(ForAccessories);
@@ -457,10 +457,10 @@ public class MemoryController : MonoBehaviour {
 		if(Shift == false){
 			CellController targetCell = GetCellControllerIndex(TargetCellIndex);
 			int amountAccesories = targetCell.ListAccessories.Count;
-			int childCount = GetEndIndexBody(TargetCellIndex);
+			int endIndexBody = GetEndIndexBody(TargetCellIndex);
 			int i;
 			CellController newcc = null;
-			for(i = childCount+1; i < this.transform.childCount; i++){
+			for(i = endIndexBody+1; i < this.transform.childCount; i++){
 				newcc = GetCellControllerIndex(i);
 				if((amountAccesories-1)==newcc.ListAccessories.Count){
 					if(newcc.CurrentCellType == CellController.CellType.free){
@@ -479,13 +479,13 @@ public class MemoryController : MonoBehaviour {
 	public int GetEndIndexBody(int TargetCellIndex){
 		CellController accessorCell = GetCellControllerIndex(TargetCellIndex);
 		int TargetEI = accessorCell.GetIndexLastAccessories;
-		int childCount = 1;
+		int endIndexBody = 1;
 		for(int i = TargetCellIndex+1; i < this.transform.childCount; i++){
 			if(GetCellControllerIndex(i).IsIndexOf(TargetEI)){
-				childCount = i;
+				endIndexBody = i;
 			}
 		}
-		return childCount;
+		return endIndexBody;
 	}
 
 	public void IncreaseFunct(int TargetCellIndex, int Size, bool Shift = false, bool stop = false){
@@ -493,16 +493,16 @@ public class MemoryController : MonoBehaviour {
 		int CountID = this.transform.childCount-1;
 
 		int TargetEI = targetCell.GetIndexLastAccessories;
-		int childCount = GetEndIndexBody(TargetCellIndex);
+		int endIndexBody = GetEndIndexBody(TargetCellIndex);
 
 		List<CellController.Accessories> curRange = targetCell.PeekRange(targetCell.ListAccessories.Count);
 
-		int i_min = childCount+1;
+		int i_min = endIndexBody+1;
 		CellController c2 = GetCellControllerIndex(i_min);
-		CellController c1 = GetCellControllerIndex(childCount);
+		CellController c1 = GetCellControllerIndex(endIndexBody);
 		Transform acc = c1.transform.FindChild(TargetEI.ToString());
 
-		for(; i_min <= childCount+Size; i_min++){
+		for(; i_min <= endIndexBody+Size; i_min++){
 			c2 = GetCellControllerIndex(i_min);
 			if(c2.CurrentCellType == CellController.CellType.free){
 				c2.transform.FindChild("main").GetComponent<Image>().color = Color.white;
@@ -517,7 +517,7 @@ public class MemoryController : MonoBehaviour {
 				c2.ListAccessories = new List<CellController.Accessories>();
 				c2.ListAccessories.Add(new CellController.Accessories(0,false));
 				c2.PushRange(curRange);
-				c2.gameObject.transform.SetSiblingIndex(childCount+1);
+				c2.gameObject.transform.SetSiblingIndex(endIndexBody+1);
 				acc.SetParent(this.transform.GetChild(i_min));
 				acc.SetSiblingIndex(1);
 				c2.transform.FindChild("main").GetComponent<Image>().color = Color.white;
@@ -532,11 +532,11 @@ public class MemoryController : MonoBehaviour {
 		int CountID = this.transform.childCount-1;
 
 		int TargetEI = targetCell.GetIndexLastAccessories;
-		int childCount = GetEndIndexBody(TargetCellIndex);
+		int endIndexBody = GetEndIndexBody(TargetCellIndex);
 
 		List<CellController.Accessories> curRange = targetCell.PeekRange(targetCell.ListAccessories.Count);
 
-		CellController tmp = GetCellControllerIndex(childCount);
+		CellController tmp = GetCellControllerIndex(endIndexBody);
 		if(Shift == true){
 			List<Transform> LightList = new List<Transform>();
 			bool find_delmtr=false;
@@ -576,7 +576,7 @@ public class MemoryController : MonoBehaviour {
 				LastD.ListAccessories = new List<CellController.Accessories>();
 				LastD.ListAccessories.Add(new CellController.Accessories(0,false));
 				LastD.PushRange(curRange);
-				LastD.gameObject.transform.SetSiblingIndex(childCount);
+				LastD.gameObject.transform.SetSiblingIndex(endIndexBody);
 				LastD.transform.FindChild("main").GetComponent<Image>().color = Color.white;
 			}
 			foreach(Transform child in LightList){
@@ -589,12 +589,12 @@ public class MemoryController : MonoBehaviour {
 			}
 			free_cell_amount-=Size;
 		}else{
-		int i_min = childCount+1;
+		int i_min = endIndexBody+1;
 		CellController c2 = GetCellControllerIndex(i_min);
-		CellController c1 = GetCellControllerIndex(childCount);
+		CellController c1 = GetCellControllerIndex(endIndexBody);
 		Transform acc = c1.transform.FindChild(TargetEI.ToString());
 
-		for(; i_min <= childCount+Size; i_min++){
+		for(; i_min <= endIndexBody+Size; i_min++){
 			c2 = GetCellControllerIndex(i_min);
 			if(c2.CurrentCellType == CellController.CellType.free){
 				acc.SetParent(this.transform.GetChild(i_min));

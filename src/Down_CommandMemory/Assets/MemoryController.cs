@@ -91,10 +91,10 @@ public class MemoryController : MonoBehaviour {
 		249,157,160";
 		string[] colores = cs.Split('\n');
 		foreach(string s in colores){
-			string[] price = s.Split(',');
-			float r_=float.Parse(price[0])/255;
-			float g_=float.Parse(price[1])/255;
-			float b_=float.Parse(price[2])/255;
+			string[] rgb = s.Split(',');
+			float r_=float.Parse(rgb[0])/255;
+			float g_=float.Parse(rgb[1])/255;
+			float b_=float.Parse(rgb[2])/255;
 			Color col = new Color(r_,g_,b_);
 			Colors.Add(col);
 		}
@@ -212,31 +212,31 @@ public class MemoryController : MonoBehaviour {
 
 		Interface InterfaceScript = GameObject.Find("TGame").GetComponent<Interface>();
 
-		GameObject Menegr = new GameObject();
-		Menegr.name = EndListIndex.ToString();
-		Menegr.transform.SetParent(ListToRemove[0]);
-		Menegr.transform.SetSiblingIndex(1);
-		Menegr.AddComponent<Image>();
-		Menegr.AddComponent<LayoutElement>();
-		Menegr.GetComponent<Image>().type = Image.Type.Tiled;
-		Menegr.GetComponent<LayoutElement>().preferredWidth = 7;
-		Menegr.GetComponent<Image>().sprite = InterfaceScript.NullMemoryCellCommandSprite;
-		Menegr.GetComponent<Image>().color = randColor;
+		GameObject accessory = new GameObject();
+		accessory.name = EndListIndex.ToString();
+		accessory.transform.SetParent(ListToRemove[0]);
+		accessory.transform.SetSiblingIndex(1);
+		accessory.AddComponent<Image>();
+		accessory.AddComponent<LayoutElement>();
+		accessory.GetComponent<Image>().type = Image.Type.Tiled;
+		accessory.GetComponent<LayoutElement>().preferredWidth = 7;
+		accessory.GetComponent<Image>().sprite = InterfaceScript.NullMemoryCellCommandSprite;
+		accessory.GetComponent<Image>().color = randColor;
 
 		foreach(Transform child in ListToRemove){
 			child.SetSiblingIndex(TargetCellIndex);
 		}
-		GameObject newSnowman = (GameObject)Instantiate(Resources.Load("CellCommand"), this.transform.position, this.transform.rotation);
-		newSnowman.transform.SetParent(this.transform);
-		CellController CC = newSnowman.GetComponent<CellController>();
+		GameObject iconCell = (GameObject)Instantiate(Resources.Load("CellCommand"), this.transform.position, this.transform.rotation);
+		iconCell.transform.SetParent(this.transform);
+		CellController CC = iconCell.GetComponent<CellController>();
 		CC.Initial();
 		CC.PushRange(cellController.PeekRange(CurrentBodyLevel));
 		CC.Push(EndListIndex,false);
 		CC.CurrentCellType = CellController.CellType.icon;
-		newSnowman.name = "Cell_Begin_" + typeDesigns.ToString();
-		newSnowman.transform.SetSiblingIndex(TargetCellIndex);
-		newSnowman.transform.FindChild("main").GetComponent<Image>().sprite = TypeToIcon[typeDesigns];
-		newSnowman.GetComponent<Image>().color = randColor;
+		iconCell.name = "Cell_Begin_" + typeDesigns.ToString();
+		iconCell.transform.SetSiblingIndex(TargetCellIndex);
+		iconCell.transform.FindChild("main").GetComponent<Image>().sprite = TypeToIcon[typeDesigns];
+		iconCell.GetComponent<Image>().color = randColor;
 		EndListIndex++;
 
 	}

@@ -82,7 +82,7 @@ public class MemoryTests {
 		Scene scene = Play(6, "AddFunction 3", "Add For 1 2 2", "AddFunction 3", "Command 2 Function,1", "Del 5");
 		Assert.Equal("0({0'2'})", scene.memory.Parse());
 		Assert.Null(scene.ui.MemoryCommandsList.FindChild("Function,1"));
-		Assert.Null(GameObject.Find("TGame").transform.FindChild("Function,1"));
+		Assert.Null(scene.ui.transform.FindChild("Function,1"));
 		Assert.Equal("0.1i 0.1.2i 0.1.2f 0.1.2f 0.1f 0f 0f 0f", Cells(scene));
 		Assert.Equal(3, scene.memory.free_cell_amount);
 	}
